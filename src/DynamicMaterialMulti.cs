@@ -555,6 +555,7 @@ public partial class DynamicMaterialMulti : MonoBehaviour
     {
 
         m_GreyText = false;
+        m_GreyTextValue = 0;
         m_currentMaskGuiMode = false;
 
         Material defMat = SharedMST.Instance.MATERIAL_DEFAULT_SPRITE;
@@ -599,7 +600,7 @@ public partial class DynamicMaterialMulti : MonoBehaviour
 
         SpriteRenderer[] spriteRenderers = this.GetComponentsInChildren<SpriteRenderer>(true);
 
-        foreach (var item in spriteRenderers)
+        foreach (var item in spriteRenderers.Where(item => item != m_spriteRenderer))
         {
             // Child sprite renderers get MATERIAL_DEFAULT_NORMAL, while the host renderer gets
             // MATERIAL_DEFAULT_SPRITE.
