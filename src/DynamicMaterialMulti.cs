@@ -581,6 +581,11 @@ public partial class DynamicMaterialMulti : MonoBehaviour
             item.material = null;
         }
 
+        if (m_TextMaterial != null)
+        {
+            Destroy(m_TextMaterial);
+        }
+
         m_TextMaterial = null;
 
         Image[] images = this.GetComponentsInChildren<Image>(true);

@@ -16,10 +16,13 @@ namespace UnityEngine
             return (T)(Object)((GameObject)(Object)original).Copy();
         }
 
-        /// <summary>Destroys a behaviour (the only kind that the callers destroy).</summary>
+        /// <summary>Destroys a behaviour; a material holds nothing to free here.</summary>
         public static void Destroy(Object obj)
         {
-            Behaviour behaviour = (Behaviour)obj;
+            if (!(obj is Behaviour behaviour))
+            {
+                return;
+            }
             if (behaviour.isActiveAndEnabled)
             {
                 behaviour.Send("OnDisable");
