@@ -165,29 +165,24 @@ public partial class DynamicMaterialMulti : MonoBehaviour
             // tracks its state so the keyword is not enabled or disabled twice in a row.
             if (m_GreyTextValue != _Grey)
             {
-                bool changed = _Grey != m_GreyTextValue;
-
-                if (changed)
+                if (this._Grey != 0)
                 {
-                    if (this._Grey != 0)
+                    if (m_GreyText == false)
                     {
-                        if (m_GreyText == false)
-                        {
-                            m_TextMaterial.EnableKeyword("GREY");
-                            m_GreyText = true;
-                        }
+                        m_TextMaterial.EnableKeyword("GREY");
+                        m_GreyText = true;
                     }
-                    else
-                    {
-                        if (m_GreyText == true)
-                        {
-                            m_TextMaterial.DisableKeyword("GREY");
-                            m_GreyText = false;
-                        }
-                    }
-
-                    m_TextMaterial.SetFloat("_Grey", this._Grey);
                 }
+                else
+                {
+                    if (m_GreyText == true)
+                    {
+                        m_TextMaterial.DisableKeyword("GREY");
+                        m_GreyText = false;
+                    }
+                }
+
+                m_TextMaterial.SetFloat("_Grey", this._Grey);
 
                 m_GreyTextValue = _Grey;
             }
@@ -477,9 +472,9 @@ public partial class DynamicMaterialMulti : MonoBehaviour
         }
     }
 
-    public void SetBrightness(float brightnesss)
+    public void SetBrightness(float brightness)
     {
-        _Brightness = brightnesss;
+        _Brightness = brightness;
 
         if (m_mainMaterial != null)
         {
@@ -558,11 +553,9 @@ public partial class DynamicMaterialMulti : MonoBehaviour
         m_GreyTextValue = 0;
         m_currentMaskGuiMode = false;
 
-        Material defMat = SharedMST.Instance.MATERIAL_DEFAULT_SPRITE;
-
         if (m_spriteRenderer != null)
         {
-            m_spriteRenderer.sharedMaterial = defMat;
+            m_spriteRenderer.sharedMaterial = SharedMST.Instance.MATERIAL_DEFAULT_SPRITE;
         }
         else if (m_image != null)
         {
