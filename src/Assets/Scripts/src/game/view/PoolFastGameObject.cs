@@ -15,24 +15,21 @@ namespace Assets.Scripts.src.game.view
     public class PoolFastGameObject : MonoBehaviour
     {
         int m_pointer;
-        int _Size;
+        int m_size;
 
         List<TileView> m_pool;
 
 
         public GameObject _TemplateObject;
-        private int _SizeAdd = 25;//размер увеличения пула при окончании размера
+        private int m_sizeAdd = 25;//размер увеличения пула при окончании размера
 
         //---------------------------------------------------------------------
 
         private void Awake()
         {
-            {
-                // The pool object is made inactive, so tiles parented under it stay hidden until
-                // taken out.
-                gameObject.SetActive(false);
-            }
-
+            // The pool object is made inactive, so tiles parented under it stay hidden until
+            // taken out.
+            gameObject.SetActive(false);
         }
 
         /// <summary>
@@ -44,26 +41,26 @@ namespace Assets.Scripts.src.game.view
             // Slots below m_pointer are handed out and slots from it up are free. The pool grows
             // by 25 only when every tile is out; the first call creates 25 and moves m_pointer
             // from 0 to 1.
-            if (_Size == m_pointer)
+            if (m_size == m_pointer)
             {
-                for (int i = 0; i < _SizeAdd; i++)
+                for (int i = 0; i < m_sizeAdd; i++)
                 {
                     if (m_pool == null)
                     {
                         m_pool = new List<TileView>();
                     }
-                    TileView Instance = Instantiate<GameObject>(_TemplateObject).GetComponent<TileView>();
-                    m_pool.Add(Instance);
-                    Instance.transform.SetParent(transform);
-                    Instance.transform.localScale = Vector3.one;
+                    TileView instance = Instantiate(_TemplateObject).GetComponent<TileView>();
+                    m_pool.Add(instance);
+                    instance.transform.SetParent(transform);
+                    instance.transform.localScale = Vector3.one;
                 }
-                _Size += _SizeAdd;
+                m_size += m_sizeAdd;
             }
 
-            TileView _Object = m_pool[m_pointer];
+            TileView tile = m_pool[m_pointer];
             m_pointer++;
-            _Object.InPool = false;
-            return _Object;
+            tile.InPool = false;
+            return tile;
         }
 
         /// <summary>
